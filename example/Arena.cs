@@ -3,7 +3,6 @@
  * as the scene and the civilian prefab would hold them, and Feed holds the input of one line for
  * its frames and says what stands.
  */
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.AI;
