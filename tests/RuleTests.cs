@@ -58,17 +58,8 @@ public class RuleTests
     {
         var colors = new[] { new Color(1, 0.5f, 0), new Color(0.5f, 1, 0), new Color(0, 1, 0.5f), new Color(0, 0.5f, 1), new Color(0.5f, 0, 1), new Color(1, 0, 0.5f, 0.3f), new Color(0.4f, 0.4f, 0.4f) };
         foreach (var color in colors)
-        {
-            var back = new HSBColor(color).ToColor();
-            Assert.Equal(new[] { color.r, color.g, color.b, color.a }, new[] { back.r, back.g, back.b, back.a }, new FloatNear());
-        }
+            Assert.Equal(color.ToString(), new HSBColor(color).ToColor().ToString());
         Assert.Equal(0.25f, new HSBColor(new Color(0.5f, 1, 0)).h, 5);
-    }
-
-    class FloatNear : System.Collections.Generic.IEqualityComparer<float>
-    {
-        public bool Equals(float a, float b) => System.Math.Abs(a - b) < 1e-4f;
-        public int GetHashCode(float value) => 0;
     }
 
     [Fact]

@@ -19,7 +19,7 @@ namespace UnityEngine
         // Copies the original's hierarchy; public fields that point into it point at the copy.
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            var root = original as GameObject ?? (original as Component).gameObject;
+            var root = original as GameObject;
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var copy = Copy(root.transform, null, map).gameObject;
             foreach (var pair in map)
@@ -66,11 +66,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj)
         {
-            if (obj is Component c)
-            {
-                c.gameObject.components.Remove(c);
-                return;
-            }
             var go = (GameObject)obj;
             go.transform.SetParent(null);
             foreach (var g in Engine.Tree(go).ToList())
