@@ -221,8 +221,8 @@ public class Minion : MonoBehaviour {
             // remove enemy from list 
             myEnemies.Remove(enemy);
 
-            // stop color lerping
-            isColorChanging = false;
+            // stop color lerping once no enemy is left
+            isColorChanging = myEnemies.Count > 0;
 
         }
     }

@@ -50,7 +50,7 @@ public class MinionAttack : MonoBehaviour {
 		if(encounterType == 0){
 			return;
 		}
-		if(minionType == 0){
+		if(minionType != encounterType){
 			if (encounterType == 1 || encounterType == 2)
 			{
 				StopColor (col);

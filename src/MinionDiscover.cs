@@ -44,7 +44,7 @@ public class MinionDiscover : MonoBehaviour {
 	}
 	void OnTriggerExit(Collider col){
 		int encounterType = col.transform.parent.gameObject.GetComponent<Minion>().minionType;
-		if(encounterType == minionType){
+		if(encounterType != minionType){
 			Undiscover(col);
 		}
 	}

@@ -62,6 +62,7 @@ public class PlayerControl : MonoBehaviour {
 				mode = m.beaconCast;
 				beacon.Init ();
 				if (casting) {
+					casting = false;
 					spellBox.gameObject.SetActive (false);
 					lightning.gameObject.SetActive (false);
 				}
@@ -82,7 +83,7 @@ public class PlayerControl : MonoBehaviour {
 				tempH = Mathf.Lerp (tempH, 0f, tempT);
 				tempV = Mathf.Lerp (tempV, 0f, tempT);
 
-				CC.Move (new Vector3 (tempH, tempV, 0) * speed * Time.deltaTime);
+				CC.Move (new Vector3 (tempH, 0, tempV) * speed * Time.deltaTime);
 				anim.SetBool ("transmit", true);
 			}
 

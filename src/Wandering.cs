@@ -190,6 +190,7 @@ public class Wandering : MonoBehaviour {
         }
 
         iconRoot.gameObject.SetActive(false);
+        lr.enabled = false;
         StartCoroutine("Wander");
         DisengageRally();
 	}

@@ -96,6 +96,20 @@ public class JobTests
     }
 
     [Fact]
+    public void SwitchingToBeaconModeWhileCastingEndsTheCast()
+    {
+        var control = gm.P1.GetComponent<PlayerControl>();
+        Arena.Feed("1 Cast_p1");
+        Arena.Feed("1 Cast_p1 Mode_p1");
+        Assert.False(control.spellBox.gameObject.activeSelf);
+        Arena.Feed("1");
+        Arena.Feed("1 Mode_p1");
+        Arena.Feed("10 Hori_p1=1");
+        Assert.True(gm.P1.transform.position.x > -4.5f);
+        Assert.Equal(0, control.anim.GetFloat("transmit"));
+    }
+
+    [Fact]
     public void HoldingCastConvertsACivilianWithFireworksAndAShake()
     {
         Quiet();
@@ -207,6 +221,49 @@ public class JobTests
         Arena.Feed("100");
         Assert.Equal(0, animator.GetFloat("attack"));
         Assert.Equal(0, animator.GetFloat("move"));
+    }
+
+    static float Bar(GameObject member) => member.transform.Find("Health Bar").GetComponent<HealthBar>().health;
+
+    [Fact]
+    public void SoldierDropsTheChaseOfACivilianWhoLeavesItsDiscoverArea()
+    {
+        var soldier = Civ(0, 0);
+        soldier.GetComponent<Minion>().ChangeTeam(1);
+        var civ = Civ(3.5f, 0);
+        for (int i = 0; i < 70 && soldier.transform.position.x == 0; i++)
+            Arena.Feed("1");
+        civ.transform.position = new Vector3(12, 0, 0);
+        Arena.Feed("150");
+        Assert.InRange(soldier.transform.position.x, 0.1f, 4);
+        Assert.Equal("Civ", civ.tag);
+    }
+
+    [Fact]
+    public void ConversionGoesOnWhileAnEnemyStaysInTheAttackAreaAndStopsWhenItLeaves()
+    {
+        var civ = Civ(0, 0);
+        var stays = Civ(4, 0);
+        var leaves = Civ(-4, 0);
+        stays.GetComponent<Minion>().ChangeTeam(1);
+        leaves.GetComponent<Minion>().ChangeTeam(1);
+        for (int i = 0; i < 200 && (stays.transform.position.x > 1 || leaves.transform.position.x < -1); i++)
+            Arena.Feed("1");
+        leaves.transform.position = new Vector3(-40, 0, 0);
+        for (int i = 0; i < 400 && civ.tag == "Civ"; i++)
+            Arena.Feed("1");
+        Assert.Equal("Army1", civ.tag);
+
+        var soldier = Civ(0, -8);
+        var enemy = Civ(4, -8);
+        soldier.GetComponent<Minion>().ChangeTeam(1);
+        enemy.GetComponent<Minion>().ChangeTeam(2);
+        for (int i = 0; i < 200 && Bar(soldier) < 5; i++)
+            Arena.Feed("1");
+        enemy.transform.position = new Vector3(20, 0, -8);
+        float bar = Bar(soldier);
+        Arena.Feed("50");
+        Assert.Equal(bar, Bar(soldier), 2);
     }
 
     static List<GameObject> Army(string tag, int members) =>
