@@ -2,7 +2,7 @@ using UnityEngine;
 
 public class PlayerControl : MonoBehaviour {
 
-	public enum m
+	public enum Mode
 	{
 		heroMode, 	// Running around
 		beaconCast 	// Placing a rally point
@@ -26,7 +26,7 @@ public class PlayerControl : MonoBehaviour {
 	public ParticleSystem lightning;
 	public Animator anim;
 	public Beacon beacon;
-	public m mode;
+	public Mode mode;
 
 	//state
 	private float tempH, tempV, tempT;	// Temp Horizontal and temp Vertical and tempTime
@@ -37,7 +37,7 @@ public class PlayerControl : MonoBehaviour {
 	private string pMode;
 
 	void Start () {
-		mode = m.heroMode;
+		mode = Mode.heroMode;
 
 		pHori = player == 1 ? "Hori_p1" : "Hori_p2";
 		pVerti = player == 1 ? "Verti_p1" : "Verti_p2";
@@ -55,11 +55,11 @@ public class PlayerControl : MonoBehaviour {
 		tempPos.y = 1f;
 		transform.position = tempPos;
 		if (Input.GetButtonDown (pMode)) {
-			if (mode != m.heroMode) {
+			if (mode != Mode.heroMode) {
 				beacon.UnDeployMinions ();
-				mode = m.heroMode;
+				mode = Mode.heroMode;
 			} else {
-				mode = m.beaconCast;
+				mode = Mode.beaconCast;
 				beacon.Init ();
 				if (casting) {
 					casting = false;
@@ -69,7 +69,7 @@ public class PlayerControl : MonoBehaviour {
 			}
 		}
 
-		if (mode == m.heroMode) {
+		if (mode == Mode.heroMode) {
 			if (!casting) {
 				CC.Move (new Vector3 (hori, 0, verti) * speed * Time.deltaTime);
 				tempH = hori;
@@ -106,7 +106,7 @@ public class PlayerControl : MonoBehaviour {
 				spellBox.gameObject.SetActive (false);
 				lightning.gameObject.SetActive (false);
 			}
-		} else if (mode == m.beaconCast) {
+		} else if (mode == Mode.beaconCast) {
 			BeaconMove ();
 			if (Input.GetButtonDown (pCast)) {
 				beacon.Plant ();
