@@ -123,7 +123,7 @@ public class GM : MonoBehaviour {
             Vector2 randPos = Random.insideUnitCircle * 3;  //random within radius
             Vector3 spawnStart = spawnPts[rand].position + new Vector3(randPos.x, 0, randPos.y);
 
-            GameObject civ = Instantiate(civs, spawnStart, Quaternion.identity) as GameObject;
+            GameObject civ = Instantiate(civs, spawnStart, Quaternion.identity);
 
 
             //enter field somewhere within bounds div 2
@@ -149,8 +149,7 @@ public class GM : MonoBehaviour {
         for (int i = 0; i < levelDesign.Length; i++)
         {
             //sequence
-            string levelString = (level + 1) + "/6";
-            levelText.text = levelString;
+            levelText.text = (level + 1) + "/6";
             Spawn(levelDesign[level].amount);
             timer = 0;
             // The next level begins only after this one's duration has elapsed, whatever the army
@@ -183,8 +182,7 @@ public class GM : MonoBehaviour {
         }
         else
         {
-            bool b = (p1Army.Length > p2Army.Length) ? true : false; //b = p1Wins?
-            if (b == true)
+            if (p1Army.Length > p2Army.Length)
             {
                 winImage[0].SetActive(true);
                 winImage[1].SetActive(false);
@@ -207,11 +205,10 @@ public class GM : MonoBehaviour {
     }
     Color changeColorBar(float newHue)
     {
-        Color oldColor = timerBar.color;
-        HSBColor temp = new HSBColor(oldColor);
+        HSBColor temp = new HSBColor(timerBar.color);
         temp.h = newHue;
 
-        return oldColor = temp.ToColor();
+        return temp.ToColor();
     }
     /// <summary>
     /// Clamps value into the source range, then maps it linearly; the destination may run
@@ -226,9 +223,8 @@ public class GM : MonoBehaviour {
             value = sourceMax;
 
         //Do the remap
-        float toRet = ((value - sourceMin) * (destMax - destMin)) /
+        return ((value - sourceMin) * (destMax - destMin)) /
                     (sourceMax - sourceMin) + destMin;
-        return toRet;
     }
 
 }

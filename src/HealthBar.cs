@@ -101,8 +101,7 @@ public class HealthBar : MonoBehaviour {
             value = sourceMax;
 
         //Do the remap
-        float toRet = ((value - sourceMin) * (destMax - destMin)) /
+        return ((value - sourceMin) * (destMax - destMin)) /
                     (sourceMax - sourceMin) + destMin;
-        return toRet;
     }
 }

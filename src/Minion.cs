@@ -284,7 +284,6 @@ public class Minion : MonoBehaviour {
             value = sourceMax;
         }
 
-        var toReturn = (value - sourceMin) * (destMax - destMin) / (sourceMax - sourceMin) + destMin;
-        return toReturn;
+        return (value - sourceMin) * (destMax - destMin) / (sourceMax - sourceMin) + destMin;
     }
 }

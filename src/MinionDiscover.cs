@@ -58,15 +58,13 @@ public class MinionDiscover : MonoBehaviour {
 	}
 
 	int GetEncounterType(Collider col){
-		int encounterType = 0;
-		encounterType = col.transform.parent.gameObject.GetComponent<Minion>().minionType;
-		return encounterType;
+		return col.transform.parent.gameObject.GetComponent<Minion>().minionType;
 	}
 
 	bool IsEncounterPlayer(Collider col){
 		if(col.transform.parent == null){
 			return false;
 		}
-		return (col.transform.parent.gameObject.GetComponent<Player>() != null) ? true : false;
+		return col.transform.parent.gameObject.GetComponent<Player>() != null;
 	}
 }

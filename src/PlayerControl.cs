@@ -90,7 +90,7 @@ public class PlayerControl : MonoBehaviour {
 			movement = new Vector2 (tempH, tempV) * speed;
 
 			if (hori != 0) {
-				SR.flipX = (hori < 0) ? true : false;
+				SR.flipX = hori < 0;
 				spellBox.transform.localPosition = SR.flipX ? leftNode.localPosition : rightNode.localPosition;
 				spellBox.transform.localRotation = SR.flipX ? leftNode.localRotation : rightNode.localRotation;
 			}

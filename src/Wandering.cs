@@ -93,7 +93,7 @@ public class Wandering : MonoBehaviour {
                 yield return new WaitForSeconds(.5f);
             }
 
-            sr.flipX = (randPosREAL.x > transform.position.x) ? false : true;
+            sr.flipX = randPosREAL.x <= transform.position.x;
             distance = Vector3.Distance(transform.position, randPosREAL);
             
             if (distance >= 0.05f) // Reset if this is very close. //GOOD
